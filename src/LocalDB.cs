@@ -10,7 +10,8 @@ public class LocalDB
     public enum ControlMode
     {
         Touch,
-        Tilt
+        Tilt,
+        PC
     }
 
     public const int SALT = -928746;

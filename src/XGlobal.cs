@@ -311,7 +311,7 @@ public class XGlobal : MonoBehaviour
         }
     }
 
-    IEnumerator CoLoadLevel(string levelName, System.Action completeAction = null)
+    public IEnumerator CoLoadLevel(string levelName, System.Action completeAction = null)
     {
         loadingOperation = Application.LoadLevelAsync(levelName);
         yield return loadingOperation;

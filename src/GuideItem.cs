@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// A step of the first race's guide; while one is forced, the race waits for its action.
+/// </summary>
+public class GuideItem : MonoBehaviour
+{
+    public enum GuideType
+    {
+        Accelerate,
+        Direction,
+        Drift,
+    }
+
+    public static bool forceGuiding;
+    public static GuideType curGuideType;
+}
