@@ -7,7 +7,7 @@ public class GuideItem : MonoBehaviour
 {
     public enum GuideType
     {
-        Accelerate,
+        Nitro,
         Direction,
         Drift,
     }

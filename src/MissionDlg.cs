@@ -117,12 +117,4 @@ public class MissionDlg : BasePopupUI
         pos.y = XGlobal.firstAchieveRewardNoGettedIdx * itemDisY;
         achieveContent.anchoredPosition = pos;
     }
-
-    public void commonClick(GameObject btn)
-    {
-        if (btn.name.Equals("Btn-Close"))
-        {
-            hide();
-        }
-    }
 }

@@ -40,7 +40,7 @@ public class FacadeListener : MonoBehaviour
     public static event Action<bool, string> OnIvyGetLeaderBoardsEvent;
     public static event Action<bool> OnIvyVerifiedEvent;
 
-    internal static readonly List<Action> answers = new List<Action>();
+    internal static List<Action> answers = new List<Action>();
 
     private void Update()
     {

@@ -69,7 +69,7 @@ namespace GoEngine
     public class Go : MonoBehaviour
     {
         private static Go runner;
-        private static readonly List<AbstractGoTween> tweens = new List<AbstractGoTween>();
+        private static List<AbstractGoTween> tweens = new List<AbstractGoTween>();
 
         public static GoTween to(object target, float duration, GoTweenConfig config)
         {

@@ -235,6 +235,17 @@ namespace UnityEngine
             return default(T);
         }
 
+        public T[] GetComponents<T>()
+        {
+            var found = new List<T>();
+            foreach (Component c in components)
+            {
+                if (c is T t)
+                    found.Add(t);
+            }
+            return found.ToArray();
+        }
+
         public T AddComponent<T>() where T : Component, new()
         {
             var c = new T();

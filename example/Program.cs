@@ -1,0 +1,27 @@
+using System;
+
+/// <summary>
+/// Starts the game in the garage and reads commands from standard input, one a line.
+/// </summary>
+public static class Program
+{
+    public static void Main()
+    {
+        var host = new Host();
+        host.start();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            Console.WriteLine("> " + line);
+            try
+            {
+                if (!host.run(line))
+                    break;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + e);
+            }
+        }
+    }
+}

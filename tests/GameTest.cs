@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts as a fresh program would: fresh statics in the game, the stand-ins and the
+/// host, its own PlayerPrefs file, and the printed output captured.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly Host host;
+    protected readonly StringWriter output = new StringWriter();
+    private readonly TextWriter console = Console.Out;
+    private readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
+
+    // The statics as a fresh program has them, read before any test ran.
+    private static readonly List<KeyValuePair<FieldInfo, object>> pristine = readStatics();
+
+    protected GameTest()
+    {
+        // Collections get a new, empty instance; other values are put back.
+        foreach (KeyValuePair<FieldInfo, object> pair in pristine)
+        {
+            object v = pair.Value;
+            bool shared = v == null || v is string || v is Delegate || v.GetType().IsValueType;
+            pair.Key.SetValue(null, shared ? v : Activator.CreateInstance(v.GetType()));
+        }
+        PlayerPrefs.path = prefsFile;
+        Console.SetOut(output);
+        host = new Host();
+    }
+
+    private static List<KeyValuePair<FieldInfo, object>> readStatics()
+    {
+        var values = new List<KeyValuePair<FieldInfo, object>>();
+        foreach (Type anchor in new[] { typeof(XGlobal), typeof(EngineLoop), typeof(Host) })
+        {
+            foreach (Type type in anchor.Assembly.GetTypes())
+            {
+                if (type.ContainsGenericParameters)
+                    continue;
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                        values.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+                }
+            }
+        }
+        return values;
+    }
+
+    /// <summary>Starts on a profile with this much gold and diamonds, as stored values.</summary>
+    protected void start(float gold = 0, float diamond = 0)
+    {
+        if (gold != 0)
+            PlayerPrefs.SetFloat("Gold", gold);
+        if (diamond != 0)
+            PlayerPrefs.SetFloat("Diamond", diamond);
+        host.start();
+    }
+
+    protected void run(params string[] commands)
+    {
+        foreach (string command in commands)
+            host.run(command);
+    }
+
+    protected static string text(string path)
+    {
+        return Host.find(path).GetComponent<Text>().text;
+    }
+
+    protected static bool shown(string path)
+    {
+        return Host.find(path).activeInHierarchy;
+    }
+
+    protected string printed()
+    {
+        return output.ToString();
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        File.Delete(prefsFile);
+    }
+}
