@@ -49,19 +49,21 @@ public class Host
         if (words.Length == 0)
             return true;
         string arg = words.Length > 1 ? words[1] : string.Empty;
+        // A tapped path may hold spaces ("Box 1"): it is the rest of the line.
+        string rest = words.Length > 1 ? string.Join(" ", words, 1, words.Length - 1) : string.Empty;
         float wait = 1f;
         switch (words[0])
         {
             case "quit":
                 return false;
             case "tap":
-                pointer(arg, true, true);
+                pointer(rest, true, true);
                 break;
             case "down":
-                pointer(arg, true, false);
+                pointer(rest, true, false);
                 break;
             case "up":
-                pointer(arg, false, true);
+                pointer(rest, false, true);
                 break;
             case "text":
                 find(arg).GetComponent<InputField>().text = string.Join(" ", words, 2, words.Length - 2);

@@ -194,7 +194,7 @@ public class LocalDB
         
         hasFreeAd = intToBool(PlayerPrefs.GetInt(FREE_AD, 0));
         camMode = PlayerPrefs.GetInt(CAMERA_MODE, 0);
-        totalBestScore = PlayerPrefs.GetInt(TOTAL_BEST_SCORE, 0);
+        totalBestScore = PlayerPrefs.GetInt(TOTAL_BEST_SCORE, totalBestScore);
         localRankData = PlayerPrefs.GetString(RANK_DATA, null);
 
         freeRepairCount = PlayerPrefs.GetInt(FREE_REPAIR_COUNT, 0);
