@@ -15,7 +15,7 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
-    protected readonly Host host;
+    protected Host host;
     protected readonly StringWriter output = new StringWriter();
     private readonly TextWriter console = Console.Out;
     private readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
@@ -25,7 +25,13 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
-        // Collections get a new, empty instance; other values are put back.
+        freshProgram();
+        Console.SetOut(output);
+    }
+
+    /// <summary>Statics as a fresh program has them: collections new and empty, other values put back.</summary>
+    private void freshProgram()
+    {
         foreach (KeyValuePair<FieldInfo, object> pair in pristine)
         {
             object v = pair.Value;
@@ -33,8 +39,15 @@ public abstract class GameTest : IDisposable
             pair.Key.SetValue(null, shared ? v : Activator.CreateInstance(v.GetType()));
         }
         PlayerPrefs.path = prefsFile;
-        Console.SetOut(output);
         host = new Host();
+    }
+
+    /// <summary>Saves the profile, ends the program and starts it again on the same profile.</summary>
+    protected void restart()
+    {
+        LocalDB.save();
+        freshProgram();
+        host.start();
     }
 
     private static List<KeyValuePair<FieldInfo, object>> readStatics()
@@ -65,6 +78,13 @@ public abstract class GameTest : IDisposable
         if (diamond != 0)
             PlayerPrefs.SetFloat("Diamond", diamond);
         host.start();
+    }
+
+    /// <summary>Starts and goes from the main menu to the garage.</summary>
+    protected void garage(float gold = 0, float diamond = 0)
+    {
+        start(gold, diamond);
+        run("tap Garage/Dialogs/MainMenu/Btn-Garage");
     }
 
     protected void run(params string[] commands)
