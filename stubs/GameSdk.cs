@@ -1,7 +1,8 @@
 // Stand-in for the game's ad, billing, cloud and analytics SDK (Facade, FacadeListener): no
 // service is reached. Each answer comes on a later frame through the FacadeListener event.
 // Billing answers unpaid and code verification refuses, unless a test's own call sets
-// billingPaid or codeAccepted. The notice text comes from the GAME_NOTICE setting.
+// billingPaid or codeAccepted. The notice text comes from the GAME_NOTICE setting; with the
+// GAME_OFFLINE setting (or offline set by a test) no request is answered.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -73,6 +74,7 @@ public class Facade
     public static bool codeAccepted;
     public static string noticeText = Environment.GetEnvironmentVariable("GAME_NOTICE");
     public static int freeCoinReward = 300;
+    public static bool offline = Environment.GetEnvironmentVariable("GAME_OFFLINE") != null;
 
     private string submittedName;
     private readonly Dictionary<string, long> scores = new Dictionary<string, long>();
@@ -89,6 +91,8 @@ public class Facade
 
     private static void answer(Action action)
     {
+        if (offline)
+            return;
         if (UnityEngine.Object.FindObjectsOfType<FacadeListener>().Length == 0)
         {
             var go = new GameObject("FacadeListener");
