@@ -42,10 +42,11 @@ public abstract class GameTest : IDisposable
         host = new Host();
     }
 
-    /// <summary>Saves the profile, ends the program and starts it again on the same profile.</summary>
-    protected void restart()
+    /// <summary>Ends the program (saving the profile first, unless told not to) and starts it again on it.</summary>
+    protected void restart(bool save = true)
     {
-        LocalDB.save();
+        if (save)
+            LocalDB.save();
         freshProgram();
         host.start();
     }
