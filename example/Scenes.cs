@@ -610,9 +610,10 @@ public static class Scenes
         ray.curve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0));
         component<XAICarInput>(r, "AICar");
 
-        MeshRenderer trackRenderer = component<MeshRenderer>(r, "Track");
-        trackRenderer.lightmapIndex = 2;
-        trackRenderer.gameObject.AddComponent<MeshLightmapSetting>();
+        MeshLightmapSetting lightmap = component<MeshLightmapSetting>(r, "Track");
+        lightmap.gameObject.AddComponent<MeshRenderer>();
+        lightmap.lightmapIndex = 2;
+        lightmap.lightmapScaleOffset = new Vector4(0.5f, 0.5f, 0, 0.5f);
         component<XNodeHandle>(r, "Track/Node1");
 
         Transform ui = node(r, "UI").transform;
@@ -625,14 +626,13 @@ public static class Scenes
 
         XCarButtonInput brake = component<XCarButtonInput>(ui, "Controls/Btn-Brake");
         brake.gameObject.AddComponent<Button>();
+        // A negative limit ramps down towards it.
         brake.maxValue = -1;
+        brake.deltaPerSecond = -2;
         brake.gameObject.AddComponent<XInputDevice>().keycode = KeyCode.DownArrow;
         car.inputBrake = brake;
         XCarButtonInput nitro = component<XCarButtonInput>(ui, "Controls/Btn-Nitro");
         nitro.gameObject.AddComponent<Button>();
-        nitro.simulate = false;
-        steerButton(ui, "Controls/Btn-Left", car.inputSteerL);
-        steerButton(ui, "Controls/Btn-Right", car.inputSteerR);
 
         race.rankDlg = buildRank(ui);
 
@@ -645,12 +645,5 @@ public static class Scenes
         rating.itemPanel = listTemplate(ui, "RatingDlg/Items", "Lab-ShowItems", "Lab-ShowItemsValue", "Lab-ShowAddScore");
         foreach (string name in new[] { "BtnRestart", "BtnUpload", "BtnRank", "BtnNext" })
             button(ui, "RatingDlg/" + name, rating.onClick);
-    }
-
-    private static void steerButton(Transform parent, string path, XCarInput steer)
-    {
-        XCarButtonInput input = component<XCarButtonInput>(parent, path);
-        input.gameObject.AddComponent<Button>();
-        input.mainInput = steer;
     }
 }
