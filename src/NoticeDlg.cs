@@ -5,15 +5,16 @@ public class NoticeDlg : BasePopupUI
 {
     public Text noticeTxt;
 
-    /// <summary>
-    /// Without new data the last notice stays.
-    /// </summary>
+    // Kept over garage loads: the garage shows the notice again without its data.
+    private static string noticeData;
+
     public void setNoticeData(string data)
     {
         if (!string.IsNullOrEmpty(data))
         {
-            noticeTxt.text = data;
+            noticeData = data;
         }
+        noticeTxt.text = noticeData;
     }
 
     public void commonClick(GameObject btn)

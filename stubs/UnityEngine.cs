@@ -1004,11 +1004,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        LeftArrow = 276,
-        RightArrow = 275,
-        UpArrow = 273,
         DownArrow = 274,
-        Space = 32,
     }
 
     /// <summary>Gizmos have no scene view here: each drawing is printed.</summary>
@@ -1035,14 +1031,10 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Nothing is animated here.</summary>
     public class Animator : Behaviour
     {
-        public string currentState { get; private set; }
-
-        public void Play(string stateName)
-        {
-            currentState = stateName;
-        }
+        public void Play(string stateName) { }
     }
 
     public class Material : Object

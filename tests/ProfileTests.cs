@@ -116,6 +116,12 @@ public class ProfileTests : GameTest
         run("tap Garage/Dialogs/Notice/Btn-Close");
         Assert.False(shown("Garage/Dialogs/Notice"));
         Assert.DoesNotContain("GetSales", printed());
+
+        // Back from a race, the garage shows it again.
+        run("tap Garage/UI/OperateMenu/Btn-Next", "tap Garage/Dialogs/SelectLevel/Btn-RaceNow", "finish 1 80",
+            "tap Race/UI/RatingDlg/BtnNext", "tap Race/UI/RatingDlg/BtnNext");
+        Assert.Equal("Double coins this weekend", text("Garage/Dialogs/Notice/Text"));
+        Assert.True(shown("Garage/Dialogs/Notice"));
     }
 
     [Fact]
