@@ -345,10 +345,9 @@ public static class Scenes
         Transform upgrade = node(ui, "OperateUpgrade", false).transform;
         garage.uiOperateUpgrade = upgrade.gameObject;
         string[] stats = { "Btn-TopSpeed", "Btn-Acc", "Btn-NosSpeed", "Btn-Handle" };
-        int[] statItems = { 0, 1, 2, 3 };
         for (int i = 0; i < stats.Length; i++)
         {
-            int itemType = statItems[i];
+            int itemType = i;
             Transform stat = button(upgrade, "UpgradeList/" + stats[i], () => garage.onUpgradeCar(itemType)).transform;
             text(stat, "Lab-Level");
             text(stat, "Lab- After");
