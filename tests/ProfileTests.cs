@@ -58,6 +58,7 @@ public class ProfileTests : GameTest
         PlayerPrefs.SetString(".loginDate", DateTime.Today.ToString());
         garage(gold: 100);
         XGlobal.instance.taskIdxes[2] = 2;
+        XGlobal.instance.taskIdxes[3] = 3;
         Assert.False(shown("Garage/TOP/BG/BtnMission/New"));
 
         XGlobal.instance.updateTask(MissionType.PaintCar, 1);
