@@ -55,6 +55,7 @@ public class Host
         switch (words[0])
         {
             case "quit":
+                Application.Quit();
                 return false;
             case "tap":
                 pointer(rest, true, true);

@@ -1,7 +1,8 @@
 using System;
 
 /// <summary>
-/// Starts the game in the garage and reads commands from standard input, one a line.
+/// Starts the game in the garage and reads commands from standard input, one a line. The end of
+/// input quits as the quit command does.
 /// </summary>
 public static class Program
 {
@@ -16,12 +17,13 @@ public static class Program
             try
             {
                 if (!host.run(line))
-                    break;
+                    return;
             }
             catch (Exception e)
             {
                 Console.WriteLine("error: " + e);
             }
         }
+        host.run("quit");
     }
 }

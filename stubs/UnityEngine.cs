@@ -902,6 +902,12 @@ namespace UnityEngine
         public static bool isPlaying = true;
         public static string loadedLevelName = string.Empty;
 
+        /// <summary>The application ends: as the engine does at quit, PlayerPrefs are written to their file.</summary>
+        public static void Quit()
+        {
+            PlayerPrefs.Save();
+        }
+
         /// <summary>The scene is built by the builder that the host registered, at the end of this frame.</summary>
         public static AsyncOperation LoadLevelAsync(string name)
         {

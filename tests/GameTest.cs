@@ -42,11 +42,12 @@ public abstract class GameTest : IDisposable
         host = new Host();
     }
 
-    /// <summary>Ends the program (saving the profile first, unless told not to) and starts it again on it.</summary>
+    /// <summary>Ends the program with the quit command, which writes the profile (unless told not to save:
+    /// then it ends as if killed), and starts it again on it.</summary>
     protected void restart(bool save = true)
     {
         if (save)
-            LocalDB.save();
+            host.run("quit");
         freshProgram();
         host.start();
     }

@@ -152,6 +152,18 @@ public class ProfileTests : GameTest
     }
 
     [Fact]
+    public void aPurchaseIsWrittenAtQuitAndKeptForTheNextStart()
+    {
+        garage(gold: 6000);
+        run("tap Garage/UI/Btn-Right", "tap Garage/UI/OperateMenu/CarLocked/Btn-Buy");
+        restart();
+        run("tap Garage/Dialogs/MainMenu/Btn-Garage");
+        Assert.Equal("Comet R", text("Garage/UI/CarTitle/Name"));
+        Assert.True(shown("Garage/UI/OperateMenu/MenuList"));
+        Assert.Equal("1000", text("Garage/TOP/BG/Gold"));
+    }
+
+    [Fact]
     public void aNewDayResetsTheFreeCountersAndPicksNewTasks()
     {
         start();
