@@ -29,17 +29,55 @@ public class Host
             EngineLoop.runFrame(FRAME);
     }
 
+    /// <summary>The path as a command types it: a name that repeats under one parent gets #N, counted from 1.</summary>
     public static string pathOf(Transform t)
     {
-        return t.parent == null ? t.name : pathOf(t.parent) + "/" + t.name;
+        if (t.parent == null)
+            return t.name;
+        int nth = 0, same = 0;
+        for (int i = 0; i < t.parent.childCount; i++)
+        {
+            Transform sibling = t.parent.GetChild(i);
+            if (sibling.name == t.name)
+            {
+                same++;
+                if (sibling == t)
+                    nth = same;
+            }
+        }
+        return pathOf(t.parent) + "/" + t.name + (same > 1 ? "#" + nth : string.Empty);
     }
 
+    /// <summary>The object at a typed path; NAME#N is the Nth child named NAME.</summary>
     public static GameObject find(string path)
     {
-        GameObject go = GameObject.Find(path);
-        if (go == null)
-            throw new ArgumentException("no object at " + path);
-        return go;
+        Transform t = null;
+        foreach (string part in path.Split('/'))
+        {
+            string name = part;
+            int nth = 1;
+            int hash = part.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(part.Substring(hash + 1), out int n))
+            {
+                name = part.Substring(0, hash);
+                nth = n;
+            }
+            t = t == null ? GameObject.Find(name)?.transform : child(t, name, nth);
+            if (t == null)
+                throw new NoObjectException(path);
+        }
+        return t.gameObject;
+    }
+
+    private static Transform child(Transform parent, string name, int nth)
+    {
+        for (int i = 0; i < parent.childCount; i++)
+        {
+            Transform c = parent.GetChild(i);
+            if (c.name == name && --nth == 0)
+                return c;
+        }
+        return null;
     }
 
     /// <summary>Carries out one command; false at quit.</summary>
@@ -84,8 +122,11 @@ public class Host
             case "screen":
                 printScreen();
                 return true;
+            case "gizmos":
+                EngineLoop.drawGizmos();
+                return true;
             default:
-                Console.WriteLine("commands: tap|down|up PATH, text PATH WORDS, slide PATH VALUE, tilt X, wait SECONDS, finish RANK SECONDS [FLY DRIFTS NITROS BREAKS SAFE BRUSHES WEAR DRIFT_METRES], screen, quit");
+                Console.WriteLine("commands: tap|down|up PATH, text PATH WORDS, slide PATH VALUE, tilt X, wait SECONDS, finish RANK SECONDS [FLY DRIFTS NITROS BREAKS SAFE BRUSHES WEAR DRIFT_METRES], screen, gizmos, quit; PATH may name the Nth of a repeated name as NAME#N");
                 return true;
         }
         runFor(wait);
@@ -169,8 +210,24 @@ public class Host
             Console.WriteLine("  " + pathOf(t.transform) + " = " + t.text);
         foreach (Selectable s in UnityEngine.Object.FindObjectsOfType<Selectable>())
         {
-            if (s is Button || s is Toggle)
-                Console.WriteLine("  [" + pathOf(s.transform) + "]" + (s.interactable ? string.Empty : " (off)") + (s is Toggle t && t.isOn ? " (on)" : string.Empty));
+            string state = s.interactable ? string.Empty : " (off)";
+            if (s is Toggle t && t.isOn)
+                state += " (on)";
+            if (s is Slider slider)
+                state += " = " + slider.value.ToString(CultureInfo.InvariantCulture);
+            if (s is InputField field)
+                state += " = " + field.text;
+            Console.WriteLine("  [" + pathOf(s.transform) + "]" + state);
         }
+        foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
+            Console.WriteLine("  [" + pathOf(b.transform) + "]");
+    }
+}
+
+/// <summary>A typed path that names no object.</summary>
+public class NoObjectException : ArgumentException
+{
+    public NoObjectException(string path) : base("no object at " + path)
+    {
     }
 }

@@ -19,6 +19,10 @@ public static class Program
                 if (!host.run(line))
                     return;
             }
+            catch (NoObjectException e)
+            {
+                Console.WriteLine(e.Message);
+            }
             catch (Exception e)
             {
                 Console.WriteLine("error: " + e);

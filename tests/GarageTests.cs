@@ -109,11 +109,9 @@ public class GarageTests : GameTest
         Assert.False(colors.GetChild(0).Find("Icon-Lock").gameObject.activeSelf);
         Assert.True(colors.GetChild(1).Find("Icon-Lock").gameObject.activeSelf);
 
-        host.run("tap Garage/UI/OperateColor/Colors/PaintItem(Clone)");
+        run("tap Garage/UI/OperateColor/Colors/PaintItem(Clone)#1");
         Assert.Equal("0", text("Garage/UI/OperateColor/Icon/Price"));
-        GameObject blue = colors.GetChild(1).gameObject;
-        blue.name = "Blue";
-        run("tap Garage/UI/OperateColor/Colors/Blue");
+        run("tap Garage/UI/OperateColor/Colors/PaintItem(Clone)#2");
         Assert.Equal("2", text("Garage/UI/OperateColor/Icon/Price"));
 
         run("tap Garage/UI/OperateColor/Btn-Painting");
@@ -130,16 +128,14 @@ public class GarageTests : GameTest
         PlayerPrefs.SetInt("VipLv", 1);
         garage(diamond: 1);
         run("tap " + Menu + "MenuList/Btn-Paint");
-        Host.find("Garage/UI/OperateColor/Colors").transform.GetChild(2).name = "White";
-        run("tap Garage/UI/OperateColor/Colors/White");
+        run("tap Garage/UI/OperateColor/Colors/PaintItem(Clone)#3");
         Assert.Equal("0", text("Garage/UI/OperateColor/Icon/Price"));
         run("tap Garage/UI/OperateColor/Btn-Painting");
         Assert.Equal(1f, LocalDB.diamond);
         Assert.Equal(2, LocalDB.getCarCurColor(0));
 
         LocalDB.updateVipLevel(-1);
-        Host.find("Garage/UI/OperateColor/Colors").transform.GetChild(3).name = "Black";
-        run("tap Garage/UI/OperateColor/Colors/Black", "tap Garage/UI/OperateColor/Btn-Painting");
+        run("tap Garage/UI/OperateColor/Colors/PaintItem(Clone)#4", "tap Garage/UI/OperateColor/Btn-Painting");
         Assert.Equal(2, LocalDB.getCarCurColor(0));
         Assert.True(shown("Garage/Dialogs/Shop"));
     }

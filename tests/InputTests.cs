@@ -170,7 +170,7 @@ public class InputTests : GameTest
     {
         race();
         XNodeHandle node = Host.find("Race/Track/Node1").GetComponent<XNodeHandle>();
-        EngineLoop.drawGizmos();
+        run("gizmos");
         Assert.Contains("gizmo: cube (0.0, 0.0, 0.0) size (1.0, 1.0, 1.0) RGBA(1.000, 0.000, 0.000, 1.000)", printed());
 
         node.displayMode = XNodeHandle.Display.Icon;
