@@ -627,7 +627,6 @@ public static class Scenes
         brake.gameObject.AddComponent<Button>();
         // A negative limit ramps down towards it.
         brake.maxValue = -1;
-        brake.deltaPerSecond = -2;
         brake.gameObject.AddComponent<XInputDevice>().keycode = KeyCode.DownArrow;
         car.inputBrake = brake;
         XCarButtonInput nitro = component<XCarButtonInput>(ui, "Controls/Btn-Nitro");

@@ -63,7 +63,7 @@ public class XCarButtonInput : XCarInput, IPointerDownHandler, IPointerUpHandler
     {
         if (mainInput.pressed)
         {
-            mainInput.inputValue += deltaPerSecond * Time.deltaTime;
+            mainInput.inputValue += Mathf.Sign(mainInput.maxValue) * deltaPerSecond * Time.deltaTime;
             // Clamp works for either sign of maxValue; a negative limit makes the value ramp down
             // towards it.
             if ((mainInput.maxValue > 0 && mainInput.inputValue > mainInput.maxValue) || (mainInput.maxValue < 0 && mainInput.inputValue < mainInput.maxValue))
@@ -73,7 +73,7 @@ public class XCarButtonInput : XCarInput, IPointerDownHandler, IPointerUpHandler
         {
             // Releasing eases the value back toward zero at the same rate, and it stops at zero
             // without crossing sign.
-            mainInput.inputValue -= deltaPerSecond * Time.deltaTime;
+            mainInput.inputValue -= Mathf.Sign(mainInput.maxValue) * deltaPerSecond * Time.deltaTime;
             if ((mainInput.maxValue > 0 && mainInput.inputValue < 0) || (mainInput.maxValue < 0 && mainInput.inputValue > 0))
                 mainInput.inputValue = 0;
         }
