@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Static store for player progress and settings kept in PlayerPrefs. Most setters also cache the
@@ -148,9 +149,11 @@ public class LocalDB
         }
         else
         {
-            // The stored text comes from DateTime.Today.ToString() in updateLoginReward and is
-            // parsed back with the current culture.
-            DateTime last_date = DateTime.Parse(logined_last_day);
+            // The stored text comes from DateTime.Today.ToString("s") in updateLoginReward, the same
+            // in every culture; a date stored in the culture's own form before is parsed with it.
+            DateTime last_date;
+            if (!DateTime.TryParseExact(logined_last_day, "s", CultureInfo.InvariantCulture, DateTimeStyles.None, out last_date))
+                last_date = DateTime.Parse(logined_last_day);
             // A later calendar year restarts the cycle at day 1. The same year gives a reward only
             // on a later day of the year without resetting the day. A clock set back to an earlier
             // year gives no reward.
@@ -853,7 +856,7 @@ public class LocalDB
         {
             loginDay++;
             PlayerPrefs.SetInt(LOGIN_DAY, loginDay);
-            PlayerPrefs.SetString(LOGIN_DATE, DateTime.Today.ToString());
+            PlayerPrefs.SetString(LOGIN_DATE, DateTime.Today.ToString("s"));
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -243,20 +244,31 @@ public class GarageTests : GameTest
     [Fact]
     public void claimingTodaysLoginRewardStopsItOpeningAgainToday()
     {
-        garage(gold: 100);
-        Assert.True(shown("Garage/Dialogs/LoginReward"));
-        run("tap Garage/Dialogs/LoginReward/Btn-Get");
-        Assert.Equal(1100f, LocalDB.gold);
-        Assert.Equal(2, LocalDB.loginDay);
-        Assert.False(shown("Garage/Dialogs/LoginReward"));
-        Assert.True(shown("Garage/Dialogs/ChangeName"));
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
+        try
+        {
+            garage(gold: 100);
+            Assert.True(shown("Garage/Dialogs/LoginReward"));
+            run("tap Garage/Dialogs/LoginReward/Btn-Get");
+            Assert.Equal(1100f, LocalDB.gold);
+            Assert.Equal(2, LocalDB.loginDay);
+            Assert.False(shown("Garage/Dialogs/LoginReward"));
+            Assert.True(shown("Garage/Dialogs/ChangeName"));
 
-        restart();
-        run("tap Garage/Dialogs/MainMenu/Btn-Garage");
-        Assert.False(shown("Garage/Dialogs/LoginReward"));
-        run("tap Garage/TOP/BG/Btn-AD2");
-        Assert.True(shown("Garage/Dialogs/LoginReward/Day1/Got"));
-        Assert.False(Host.find("Garage/Dialogs/LoginReward/Btn-Get").GetComponent<UnityEngine.UI.Button>().interactable);
+            // The device's language changes before the next start.
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            restart();
+            run("tap Garage/Dialogs/MainMenu/Btn-Garage");
+            Assert.False(shown("Garage/Dialogs/LoginReward"));
+            run("tap Garage/TOP/BG/Btn-AD2");
+            Assert.True(shown("Garage/Dialogs/LoginReward/Day1/Got"));
+            Assert.False(Host.find("Garage/Dialogs/LoginReward/Btn-Get").GetComponent<UnityEngine.UI.Button>().interactable);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
