@@ -110,11 +110,12 @@ public class FreeCoinDlg : BasePopupUI {
                 
                 if (LocalDB.hasFaceBookReward())
                 {
+                    // The reward is marked taken at once, so a second tap meanwhile grants nothing.
                     // The two-second delay gives the opened page time before the reward is
                     // granted; the trans check covers the dialog being destroyed meanwhile.
+                    LocalDB.updateFaceBookReward(false);
                     DelayInvoke.delayDo(() =>
                     {
-                        LocalDB.updateFaceBookReward(false);
                         LocalDB.updateGold(1000);
                         Facade.Instance.Toast("Get 1000 Coins", true);
                         MsgFacade.sendMsg(MsgFacade.MsgType.UpdateNums);
