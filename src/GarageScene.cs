@@ -1,5 +1,4 @@
 using UnityEngine;
-using GoEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;

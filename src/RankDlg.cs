@@ -30,7 +30,7 @@ public class RankDlg : BasePopupUI
             return;
         }
 
-        LitJsonX.JsonData rows = LitJsonX.JsonMapper.ToObject(json);
+        LitJson.JsonData rows = LitJson.JsonMapper.ToObject(json);
         Vector2 pos = template.anchoredPosition;
         for (int i = 0; i < rows.Count; i++)
         {

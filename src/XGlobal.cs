@@ -239,10 +239,10 @@ public class XGlobal : MonoBehaviour
 
         // NameDict must contain "FirstName" and "LastName" string arrays, and Tips must contain a
         // "Tip" array. Missing resources throw here.
-        LitJsonX.JsonData nameDict = LitJsonX.JsonMapper.ToObject<LitJsonX.JsonData>(Resources.Load<TextAsset>("Data/NameDict").text);
-        firstNames = LitJsonX.JsonMapper.ToObject<string[]>(nameDict["FirstName"].ToJson());
-        lastNames = LitJsonX.JsonMapper.ToObject<string[]>(nameDict["LastName"].ToJson());
-        tips = LitJsonX.JsonMapper.ToObject<string[]>(LitJsonX.JsonMapper.ToObject<LitJsonX.JsonData>(Resources.Load<TextAsset>("Data/Tips").text)["Tip"].ToJson());
+        LitJson.JsonData nameDict = LitJson.JsonMapper.ToObject<LitJson.JsonData>(Resources.Load<TextAsset>("Data/NameDict").text);
+        firstNames = LitJson.JsonMapper.ToObject<string[]>(nameDict["FirstName"].ToJson());
+        lastNames = LitJson.JsonMapper.ToObject<string[]>(nameDict["LastName"].ToJson());
+        tips = LitJson.JsonMapper.ToObject<string[]>(LitJson.JsonMapper.ToObject<LitJson.JsonData>(Resources.Load<TextAsset>("Data/Tips").text)["Tip"].ToJson());
         string dayTaskIdxStr = string.Empty;
         taskIdxes = new int[XReadOnly.ONE_DAY_TASK_NUM];
         // New tasks are chosen on a new day or after a version update. Otherwise the saved
