@@ -45,7 +45,7 @@ public class FreeCoinDlg : BasePopupUI {
         }
         trans.Find("Like/Image").gameObject.SetActive(!LocalDB.hasFaceBookReward());
         // At five or more claims the button stays off and no countdown runs.
-        if (LocalDB.freeCoinCount >= 5)
+        if (LocalDB.freeCoinCount >= XGlobal.XReadOnly.MAX_FREE_COIN_COUNT)
         {
             counting = false;
             countDownTxt.gameObject.SetActive(false);
@@ -63,7 +63,7 @@ public class FreeCoinDlg : BasePopupUI {
             // drops partial seconds before the subtraction.
             float elapsedTime = ((nowTime - unixStart) / 10000000) - LocalDB.getFreeCoinStartTime();
             // With 450 seconds elapsed, 150 remain; a negative result enables the button at once.
-            remainTime = 600f - elapsedTime;
+            remainTime = XGlobal.XReadOnly.FREE_COIN_INTERVAL - elapsedTime;
 
             if (remainTime > 0)
             {

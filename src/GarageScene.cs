@@ -232,7 +232,7 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 
 
 		uiTopSpd.MaxValue = XGameConfigs.instance.maxTopSpeed;
-		uiAcc.MaxValue = 27.78f / XGameConfigs.instance.maxAcc;
+		uiAcc.MaxValue = XGlobal.XReadOnly.KMH2Acc / XGameConfigs.instance.maxAcc;
 		uiNosSpd.MaxValue = XGameConfigs.instance.maxNosSpeed;
 		uiHandle.MaxValue = XGameConfigs.instance.maxHandle;
 
@@ -387,7 +387,7 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 					{
 						minRangeCarIdx = i;
 					}
-					if (LocalDB.isCarUnlocked(i) && (LocalDB.getCarStartMaintainTime(i) <= 0) && ((LocalDB.getCarReducedMaintainNum(i) < 100)))
+					if (LocalDB.isCarUnlocked(i) && (LocalDB.getCarStartMaintainTime(i) <= 0) && ((LocalDB.getCarReducedMaintainNum(i) < XGlobal.XReadOnly.MAX_MAINTAIN_NUM)))
 					{
 						unlockedCarIdx = i;
 						break;
@@ -395,7 +395,7 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 				}
 			}
 
-			bool curCarMaintainNeeded = LocalDB.getCarReducedMaintainNum(LocalDB.curCarIdx) >= 100;
+			bool curCarMaintainNeeded = LocalDB.getCarReducedMaintainNum(LocalDB.curCarIdx) >= XGlobal.XReadOnly.MAX_MAINTAIN_NUM;
 			bool curCarMaintaining = LocalDB.getCarStartMaintainTime(LocalDB.curCarIdx) > 0;
 			if (XGameConfigs.instance.cars[LocalDB.curCarIdx].carRangeId == match.needCarRange && !curCarMaintainNeeded && !curCarMaintaining)
 			{
@@ -411,7 +411,7 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 			}
 		}
 
-		bool carMaintainNeeded = LocalDB.getCarReducedMaintainNum(targetCarIdx) >= 100;
+		bool carMaintainNeeded = LocalDB.getCarReducedMaintainNum(targetCarIdx) >= XGlobal.XReadOnly.MAX_MAINTAIN_NUM;
 		bool carMaintaining = LocalDB.getCarStartMaintainTime(targetCarIdx) > 0;
 		if ((LocalDB.isCarUnlocked(targetCarIdx) && !carMaintainNeeded && !carMaintaining) || match.type == MatchType.TestDrive)
 		{
@@ -782,7 +782,7 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 			gameObject.SetActive(false);
 			if (LocalDB.hasForceGuide)
 			{
-				UILoading.LoadGameLevel("LV1_01_City_Help");
+				UILoading.LoadGameLevel(XGlobal.XReadOnly.GUIDE_SCENE);
 			}
 			else
 			{
@@ -1037,7 +1037,7 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 	private void updateCarProperty(XUser.CarData data, float performance = -1)
 	{
 		uiTopSpd.Value = data.TopSpeed;
-		uiAcc.Value = 27.78f / data.Acc;
+		uiAcc.Value = XGlobal.XReadOnly.KMH2Acc / data.Acc;
 		uiNosSpd.Value = data.NosSpeed;
 		uiHandle.Value = data.Handle;
 
@@ -1190,7 +1190,7 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 		else
 		{
 			maintainTimerDlg.hide();
-			bool maintainNeeded = LocalDB.getCarReducedMaintainNum(idx) >= 100;
+			bool maintainNeeded = LocalDB.getCarReducedMaintainNum(idx) >= XGlobal.XReadOnly.MAX_MAINTAIN_NUM;
 			uiOperateMenu.transform.Find("Btn-Next").gameObject.SetActive(!maintainNeeded);
 			uiOperateMenu.transform.Find("NeedsMaintain").gameObject.SetActive(maintainNeeded);
 		}
@@ -1341,7 +1341,7 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 				};
 				FacadeListener.OnIvyGetLeaderBoardsEvent -= onResult;
 				FacadeListener.OnIvyGetLeaderBoardsEvent += onResult;
-				Facade.Instance.RequestIvyLeaderBoardsData("rank", 0, 20);
+				Facade.Instance.RequestIvyLeaderBoardsData(XGlobal.XReadOnly.RANK_TAG, 0, XGlobal.XReadOnly.RANK_LIST_COUNT);
 
 				DelayInvoke.delayDo(delegate {
 					if (XGlobal.rankGetting)

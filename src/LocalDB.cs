@@ -255,7 +255,7 @@ public class LocalDB
             }
             else
             {
-                if (!isCarUnlocked(9))
+                if (!isCarUnlocked(XGlobal.XReadOnly.ACTIVE_SALE_CAR_IDX))
                 {
                     Facade.Instance.RequestIvySales(1, LANG_CODE.CHINESE, true);
                 }
@@ -478,7 +478,7 @@ public class LocalDB
     public static void updateGold(float addNum)
     {
         if (addNum > 0f)
-            TipManager.showTip(TipManager.TipMode.Normal, "Get {tmp} Coins".Replace("{tmp}", addNum.ToString()));
+            TipManager.showTip(TipManager.TipMode.Normal, XGlobal.XReadOnly.GET_COIN_TIP.Replace("{tmp}", addNum.ToString()));
 
         gold += addNum;
         if (gold < (float)SALT)
@@ -493,7 +493,7 @@ public class LocalDB
     public static void updateDiamond(float addNum)
     {
         if (addNum > 0f)
-            TipManager.showTip(TipManager.TipMode.Normal, "Get {tmp} Diamonds".Replace("{tmp}", addNum.ToString()));
+            TipManager.showTip(TipManager.TipMode.Normal, XGlobal.XReadOnly.GET_DIAMOND_TIP.Replace("{tmp}", addNum.ToString()));
 
         diamond += addNum;
         if (diamond < (float)SALT)
@@ -763,9 +763,9 @@ public class LocalDB
             reducedMaintainNum = 0;
             PlayerPrefs.SetFloat(CAR_MAINTAIN_START_TIME + carIdx, 0);
         }
-        else if (reducedMaintainNum > 100)
+        else if (reducedMaintainNum > XGlobal.XReadOnly.MAX_MAINTAIN_NUM)
         {
-            reducedMaintainNum = 100;
+            reducedMaintainNum = XGlobal.XReadOnly.MAX_MAINTAIN_NUM;
         }
         PlayerPrefs.SetInt(CAR_MAINTAIN_NUM + carIdx, reducedMaintainNum);
     }

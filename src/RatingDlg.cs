@@ -31,7 +31,7 @@ public class RatingDlg : BasePopupUI {
 
 	public override void show (System.Action showCompleteEvent = null) {
 		base.show (showCompleteEvent);
-		XGlobal.canFreeRepair = Random.Range(0, 100) < 30;
+		XGlobal.canFreeRepair = Random.Range(0, 100) < XGlobal.XReadOnly.FREE_REPAIR_RATE;
 		init();
 
 		LocalDB.save();
@@ -81,7 +81,7 @@ public class RatingDlg : BasePopupUI {
                 };
                 FacadeListener.OnIvySubmitScoreEvent -= onResult;
                 FacadeListener.OnIvySubmitScoreEvent += onResult;
-                Facade.Instance.SubmitIvyScore("rank", (long)LocalDB.totalBestScore);
+                Facade.Instance.SubmitIvyScore(XGlobal.XReadOnly.RANK_TAG, (long)LocalDB.totalBestScore);
 #endif
             break;
 		case "BtnRank":

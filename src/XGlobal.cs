@@ -440,8 +440,7 @@ public class XGlobal : MonoBehaviour
     public void updateTask(XGameConfigs.MissionType type, int addNum)
     {
 
-        // The hard-coded 4 matches ONE_DAY_TASK_NUM, which is the length of taskIdxes.
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < XReadOnly.ONE_DAY_TASK_NUM; i++)
         {
             if (XGameConfigs.instance.dailyTasks[taskIdxes[i]].type == type)
             {
