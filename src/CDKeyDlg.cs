@@ -22,15 +22,14 @@ public class CDKeyDlg : BasePopupUI
                     Facade.Instance.Toast("Invalid input!",false);
                     return;
                 }
-                GameObject tempBtn = btn;
                 // Disabling the button for one second blocks repeated submits; the null check
                 // covers the dialog being destroyed before the delay fires.
-                tempBtn.GetComponent<Button>().interactable = false;
+                btn.GetComponent<Button>().interactable = false;
                 DelayInvoke.delayDo(() =>
                 {
-                    if (tempBtn!=null)
+                    if (btn!=null)
                     {
-                        tempBtn.GetComponent<Button>().interactable = true;
+                        btn.GetComponent<Button>().interactable = true;
                     }
                 }, 1);
                 XGlobal.getCDKeyReward(inputTxt.text);

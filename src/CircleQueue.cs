@@ -93,7 +93,7 @@ public class CircleQueue<T>
 
     int PrevIndex(int idx)
     {
-        return (idx == 0) ? data.Length - 1 : idx = idx - 1;
+        return (idx == 0) ? data.Length - 1 : idx - 1;
     }
 
     /// <summary>
@@ -108,8 +108,7 @@ public class CircleQueue<T>
         {
             if (i != 0)
                 sb.Append(", ");
-            T v = data[i];
-            sb.Append(v);
+            sb.Append(data[i]);
         }
         sb.Append(" }");
         return sb.ToString();

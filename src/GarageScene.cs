@@ -521,7 +521,7 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 		}
 
 		int curLevel = 0, maxLevel = XGameConfigs.instance.cars[curCarIdx].upgradePrices.Length;
-		Price price = XGameConfigs. instance.cars[curCarIdx].upgradePrices[curLevel];
+		Price price = XGameConfigs.instance.cars[curCarIdx].upgradePrices[curLevel];
 		int priceValue = 0;
 		Action onSuccess = null;
 
@@ -1147,7 +1147,7 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 
 		ShowCarTitle(cfgCar);
 
-		uiCarIndex.text = string.Empty + (idx + 1) + "/" + XGameConfigs.instance.cars.Count;
+		uiCarIndex.text = (idx + 1) + "/" + XGameConfigs.instance.cars.Count;
 
 		XUser.CarData data = XUser.instance.GetCarData(idx);
 		

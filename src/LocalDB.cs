@@ -89,8 +89,8 @@ public class LocalDB
 
     public static bool shockState = true;   // shock state.
     public static bool blurState = true;    // Blur state.
-    public static float gold = (float)SALT;
-    public static float diamond = (float)SALT;
+    public static float gold = SALT;
+    public static float diamond = SALT;
     public static bool isNewDay = true;
     public static int vipLv = -1;
     public static int totalBestScore = 3599000;
@@ -121,8 +121,8 @@ public class LocalDB
         blurState = intToBool(PlayerPrefs.GetInt(BLUR_SWITH, 0));
         
         curCarIdx = PlayerPrefs.GetInt(CUR_CAR_IDX, 0);
-        gold = PlayerPrefs.GetFloat(GOLD, (float)SALT);
-        diamond = PlayerPrefs.GetFloat(DIAMOND, (float)SALT);
+        gold = PlayerPrefs.GetFloat(GOLD, SALT);
+        diamond = PlayerPrefs.GetFloat(DIAMOND, SALT);
         totalStar = PlayerPrefs.GetInt(TOTAL_STAR, 0);
 
         controlMode = PlayerPrefs.GetInt(CONTROL_MODE, 0) == 0 ? ControlMode.Touch : ControlMode.Tilt;
@@ -481,8 +481,8 @@ public class LocalDB
             TipManager.showTip(TipManager.TipMode.Normal, XGlobal.XReadOnly.GET_COIN_TIP.Replace("{tmp}", addNum.ToString()));
 
         gold += addNum;
-        if (gold < (float)SALT)
-            gold = (float)SALT;
+        if (gold < SALT)
+            gold = SALT;
 
         PlayerPrefs.SetFloat(GOLD, gold);
     }
@@ -496,8 +496,8 @@ public class LocalDB
             TipManager.showTip(TipManager.TipMode.Normal, XGlobal.XReadOnly.GET_DIAMOND_TIP.Replace("{tmp}", addNum.ToString()));
 
         diamond += addNum;
-        if (diamond < (float)SALT)
-            diamond = (float)SALT;
+        if (diamond < SALT)
+            diamond = SALT;
 
         PlayerPrefs.SetFloat(DIAMOND, diamond);
     }
@@ -727,7 +727,7 @@ public class LocalDB
     {
         // The two numbers are joined as text. For example, bigLv 2 and subLv 5 give "25". The
         // default "00" stands for level 0, sub level 0.
-        lastPlaySubLv = bigLv.ToString() + string.Empty + subLv.ToString();
+        lastPlaySubLv = bigLv.ToString() + subLv.ToString();
         PlayerPrefs.SetString(LAST_PLAY_SUB_LV, lastPlaySubLv);
     }
 

@@ -111,7 +111,7 @@ public class RatingDlg : BasePopupUI {
 		
 		totalTime.text = GameUI.instance.totalTime.text;
 		
-		float flyTime = (float)System.Math.Round((double)GameUI.instance.totalFlyTime, 1);
+		float flyTime = (float)System.Math.Round(GameUI.instance.totalFlyTime, 1);
 		if(flyTime > 0.1f) {
 			curItem = Tools.InstantiateRectTransform(item, itemPanel, new Vector2(itemPos.x, itemPos.y - itemDisY * tipItems.Count), item.localScale);
 			curItem.Find("Lab-ShowItems").GetComponent<Text>().text = "Fly Time x";
