@@ -1476,9 +1476,9 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 
 		Transform trans = uiOperateUpgrade.transform;
 		int level = LocalDB.getCarTopSpeedLevel(curCarIdx), maxLevel = XGameConfigs.instance.cars[curCarIdx].upgradePrices.Length;
-		bool sprite = (level >= maxLevel);
+		bool isMaxLevel = (level >= maxLevel);
 		bool levelUpFull = true;
-		float curVal = 0, curVal2 = 0;
+		float curVal = 0, nextVal = 0;
 
 		float curPerformance = XGlobal.instance.getCarBasePerformance(curCarIdx);
 		curPerformance += XGameConfigs.instance.topSpeedPerLevel * level;
@@ -1486,7 +1486,7 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 		trans.Find("UpgradeList/Btn-TopSpeed/Lab-Level").GetComponent<Text>().text = (level + 1).ToString();
 
 		PriceType pt = PriceType.Gold;
-		if (sprite) {
+		if (isMaxLevel) {
 			trans.Find("UpgradeList/Btn-TopSpeed/Lab- After").GetComponent<Text>().text = "Max";
 		} else {
 			levelUpFull = false;
@@ -1501,17 +1501,17 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 			curVal = XGameConfigs.instance.cars[curCarIdx].topSpeed + level * XGameConfigs.instance.topSpeedPerLevel;
 			trans.Find("UpgradeList/Btn-TopSpeed/Icon-Gold").gameObject.SetActive(pt == PriceType.Gold);
 			trans.Find("UpgradeList/Btn-TopSpeed/Icon-Diamond").gameObject.SetActive(pt == PriceType.Diamond);
-			curVal2 = XGameConfigs.instance.cars[curCarIdx].topSpeed + (level+1) * XGameConfigs.instance.topSpeedPerLevel;
+			nextVal = XGameConfigs.instance.cars[curCarIdx].topSpeed + (level+1) * XGameConfigs.instance.topSpeedPerLevel;
 			trans.Find("UpgradeList/Btn-TopSpeed/Max/Lab-Before").GetComponent<Text>().text = curVal.ToString();
-			trans.Find("UpgradeList/Btn-TopSpeed/Lab- After").GetComponent<Text>().text = curVal2.ToString();
+			trans.Find("UpgradeList/Btn-TopSpeed/Lab- After").GetComponent<Text>().text = nextVal.ToString();
 		}
 
-		if (sprite)
+		if (isMaxLevel)
 		{
 			trans.Find("UpgradeList/Btn-TopSpeed/Icon-Gold").gameObject.SetActive(false);
 			trans.Find("UpgradeList/Btn-TopSpeed/Icon-Diamond").gameObject.SetActive(false);
 		}
-		trans.Find("UpgradeList/Btn-TopSpeed/Max").gameObject.SetActive(!sprite);
+		trans.Find("UpgradeList/Btn-TopSpeed/Max").gameObject.SetActive(!isMaxLevel);
 
 		
 		level = LocalDB.getCarAccLevel(curCarIdx);
@@ -1519,8 +1519,8 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 		curPerformance += (3 - XGameConfigs.instance.accPerLevel) * level;
 
 		trans.Find("UpgradeList/Btn-Acc/Lab-Level").GetComponent<Text>().text = (level + 1).ToString();
-		sprite = (level >= maxLevel);
-		if (sprite) {
+		isMaxLevel = (level >= maxLevel);
+		if (isMaxLevel) {
 			trans.Find("UpgradeList/Btn-Acc/Lab- After").GetComponent<Text>().text = "Max";
 		} else {
 			levelUpFull = false;
@@ -1535,16 +1535,16 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 			trans.Find("UpgradeList/Btn-Acc/Icon-Gold").gameObject.SetActive(pt == PriceType.Gold);
 			trans.Find("UpgradeList/Btn-Acc/Icon-Diamond").gameObject.SetActive(pt == PriceType.Diamond);
 			curVal = XGameConfigs.instance.cars[curCarIdx].acc + level * XGameConfigs.instance.accPerLevel;
-			curVal2 = XGameConfigs.instance.cars[curCarIdx].acc + (level+1) * XGameConfigs.instance.accPerLevel;
+			nextVal = XGameConfigs.instance.cars[curCarIdx].acc + (level+1) * XGameConfigs.instance.accPerLevel;
 			trans.Find("UpgradeList/Btn-Acc/Max/Lab-Before").GetComponent<Text>().text = curVal.ToString();
-			trans.Find("UpgradeList/Btn-Acc/Lab- After").GetComponent<Text>().text = curVal2.ToString();
+			trans.Find("UpgradeList/Btn-Acc/Lab- After").GetComponent<Text>().text = nextVal.ToString();
 		}
-		if (sprite)
+		if (isMaxLevel)
 		{
 			trans.Find("UpgradeList/Btn-Acc/Icon-Gold").gameObject.SetActive(false);
 			trans.Find("UpgradeList/Btn-Acc/Icon-Diamond").gameObject.SetActive(false);
 		}
-		trans.Find("UpgradeList/Btn-Acc/Max").gameObject.SetActive(!sprite);
+		trans.Find("UpgradeList/Btn-Acc/Max").gameObject.SetActive(!isMaxLevel);
 
 		
 		level = LocalDB.getCarNosSpeedLevel(curCarIdx);
@@ -1552,8 +1552,8 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 		curPerformance += 3 * XGameConfigs.instance.nosSpeedPerLevel * level;
 
 		trans.Find("UpgradeList/Btn-NosSpeed/Lab-Level").GetComponent<Text>().text = (level + 1).ToString();
-		sprite = (level >= maxLevel);
-		if (sprite) {
+		isMaxLevel = (level >= maxLevel);
+		if (isMaxLevel) {
 			trans.Find("UpgradeList/Btn-NosSpeed/Lab- After").GetComponent<Text>().text = "Max";
 		} else {
 			levelUpFull = false;
@@ -1568,16 +1568,16 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 			trans.Find("UpgradeList/Btn-NosSpeed/Icon-Gold").gameObject.SetActive(pt == PriceType.Gold);
 			trans.Find("UpgradeList/Btn-NosSpeed/Icon-Diamond").gameObject.SetActive(pt == PriceType.Diamond);
 			curVal = XGameConfigs.instance.cars[curCarIdx].nosSpeed + level * XGameConfigs.instance.nosSpeedPerLevel;
-			curVal2 = XGameConfigs.instance.cars[curCarIdx].nosSpeed + (level+1) * XGameConfigs.instance.nosSpeedPerLevel;
+			nextVal = XGameConfigs.instance.cars[curCarIdx].nosSpeed + (level+1) * XGameConfigs.instance.nosSpeedPerLevel;
 			trans.Find("UpgradeList/Btn-NosSpeed/Max/Lab-Before").GetComponent<Text>().text = curVal.ToString();
-			trans.Find("UpgradeList/Btn-NosSpeed/Lab- After").GetComponent<Text>().text = curVal2.ToString();
+			trans.Find("UpgradeList/Btn-NosSpeed/Lab- After").GetComponent<Text>().text = nextVal.ToString();
 		}
-		if (sprite)
+		if (isMaxLevel)
 		{
 			trans.Find("UpgradeList/Btn-NosSpeed/Icon-Gold").gameObject.SetActive(false);
 			trans.Find("UpgradeList/Btn-NosSpeed/Icon-Diamond").gameObject.SetActive(false);
 		}
-		trans.Find("UpgradeList/Btn-NosSpeed/Max").gameObject.SetActive(!sprite);
+		trans.Find("UpgradeList/Btn-NosSpeed/Max").gameObject.SetActive(!isMaxLevel);
 
 		
 		level = LocalDB.getCarHandleLevel(curCarIdx);
@@ -1585,8 +1585,8 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 		curPerformance += 6 * XGameConfigs.instance.handlePerLevel * level;
 
 		trans.Find("UpgradeList/Btn-Handle/Lab-Level").GetComponent<Text>().text = (level + 1).ToString();
-		sprite = (level >= maxLevel);
-		if (sprite) {
+		isMaxLevel = (level >= maxLevel);
+		if (isMaxLevel) {
 			trans.Find("UpgradeList/Btn-Handle/Lab- After").GetComponent<Text>().text = "Max";
 		} else {
 			levelUpFull = false;
@@ -1601,16 +1601,16 @@ public class GarageScene : MonoBehaviour, MsgMediator {
 			trans.Find("UpgradeList/Btn-Handle/Icon-Gold").gameObject.SetActive(pt == PriceType.Gold);
 			trans.Find("UpgradeList/Btn-Handle/Icon-Diamond").gameObject.SetActive(pt == PriceType.Diamond);
 			curVal = XGameConfigs.instance.cars[curCarIdx].handle + level * XGameConfigs.instance.handlePerLevel;
-			curVal2 = XGameConfigs.instance.cars[curCarIdx].handle + (level+1) * XGameConfigs.instance.handlePerLevel;
+			nextVal = XGameConfigs.instance.cars[curCarIdx].handle + (level+1) * XGameConfigs.instance.handlePerLevel;
 			trans.Find("UpgradeList/Btn-Handle/Max/Lab-Before").GetComponent<Text>().text = curVal.ToString();
-			trans.Find("UpgradeList/Btn-Handle/Lab- After").GetComponent<Text>().text = curVal2.ToString();
+			trans.Find("UpgradeList/Btn-Handle/Lab- After").GetComponent<Text>().text = nextVal.ToString();
 		}
-		if (sprite)
+		if (isMaxLevel)
 		{
 			trans.Find("UpgradeList/Btn-Handle/Icon-Gold").gameObject.SetActive(false);
 			trans.Find("UpgradeList/Btn-Handle/Icon-Diamond").gameObject.SetActive(false);
 		}
-		trans.Find("UpgradeList/Btn-Handle/Max").gameObject.SetActive(!sprite);
+		trans.Find("UpgradeList/Btn-Handle/Max").gameObject.SetActive(!isMaxLevel);
 
 		if (levelUpFull)
 		{

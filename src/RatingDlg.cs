@@ -165,37 +165,37 @@ public class RatingDlg : BasePopupUI {
 			tipItems.Add(curItem);
 		}
 		
-		int totalMatchNum = 4;
+		int rank = 4;
 		int multiple = 1;
 		float[] times = XGlobal.instance.curCfgMatch.timeStar;
 		float[] dists = XGlobal.instance.curCfgMatch.disStar;
 		if(XGlobal.instance.curCfgMatch.type == XGameConfigs.MatchType.TimeTrail) {
-			float totalTime = RaceScene.instance.playerCar.totalRunTime;
+			float runTime = RaceScene.instance.playerCar.totalRunTime;
 			for(int i = times.Length - 1; i >= 0; i--) {
-				if(totalTime <= times[i]) {
-					totalMatchNum = times.Length - i;
+				if(runTime <= times[i]) {
+					rank = times.Length - i;
 					break;
 				}
 			}
 		} else {
-			totalMatchNum = RaceScene.instance.playerCar.rankIdx;
+			rank = RaceScene.instance.playerCar.rankIdx;
 		}
 		
-		rankIdx.text = totalMatchNum.ToString();
-		if(totalMatchNum == 1) {
+		rankIdx.text = rank.ToString();
+		if(rank == 1) {
 			multiple = 8;
 			XGlobal.instance.updateTask(XGameConfigs.MissionType.Rank1st, 1);
 			XGlobal.instance.updateAchieve(XGameConfigs.MissionType.Rank1st, 1);
-		} else if(totalMatchNum == 2) {
+		} else if(rank == 2) {
 			multiple = 4;
-		} else if(totalMatchNum == 3) {
+		} else if(rank == 3) {
 			multiple = 2;
 		}
 		
-		int starNum = stars.Length - totalMatchNum;
+		int starNum = stars.Length - rank;
 
 		if(XGlobal.instance.curCfgMatch.type == XGameConfigs.MatchType.OneVsOne) {
-			if(totalMatchNum == 1) {
+			if(rank == 1) {
 				starNum = 2;
 			} else {
 				starNum = -1;
@@ -204,13 +204,13 @@ public class RatingDlg : BasePopupUI {
 
 		curLevelStarNum = starNum + 1;
 		
-		Transform item2 = null;
+		Transform star = null;
 		for(int i = 0; i < stars.Length; i++) {
-			item2 = stars[i];
+			star = stars[i];
 			if(starNum >= i) {
-				item2.gameObject.SetActive(true);
+				star.gameObject.SetActive(true);
 			} else {
-				item2.gameObject.SetActive(false);
+				star.gameObject.SetActive(false);
 			}
 		}
 		
@@ -240,9 +240,9 @@ public class RatingDlg : BasePopupUI {
 			if(starNum >= 0) {
                 Facade.Instance.finishLevel(lvTag);
 			} else {
-                Facade.Instance.failLevel(lvTag, "rank:" + totalMatchNum + ", star:" + (starNum + 1) + ", car:" + LocalDB.curCarIdx);
+                Facade.Instance.failLevel(lvTag, "rank:" + rank + ", star:" + (starNum + 1) + ", car:" + LocalDB.curCarIdx);
 			}
-            Facade.Instance.onEvent("CompleteLevel" + lvTag, lvTag + "State", "rank," + totalMatchNum + ",star," + (starNum + 1) + 
+            Facade.Instance.onEvent("CompleteLevel" + lvTag, lvTag + "State", "rank," + rank + ",star," + (starNum + 1) + 
 			             ",time," + (int)RaceScene.instance.playerCar.totalRunTime + ",carIdx," + LocalDB.curCarIdx);
 			#endif
 
